@@ -36,6 +36,7 @@ namespace Map
                     _units[y,x].ResetState(true);
                 }
             }
+            CalculateAvailableSpots();
         }
 
         private void Awake()
@@ -65,6 +66,7 @@ namespace Map
                     _units[x, y] = item;
                 }
             }
+            CalculateAvailableSpots();
         }
 
         private void OnItemDrop(int x,int y)
