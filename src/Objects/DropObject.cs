@@ -108,7 +108,7 @@ namespace Objects
 
         /// <summary>
         /// A cell filled while the shape overlapped it skips this cleanup. TriggerDropCallback
-        /// already clears the callbacks after a drop.
+        /// already clears the callbacks and the target after a drop.
         /// </summary>
         private void OnTriggerExit2D(Collider2D other)
         {

@@ -87,9 +87,10 @@ namespace Objects
         private void TriggerDropCallback(Draggable draggable)
         {
             OnDropCallback?.Invoke();
-            // Subscribers are cleared after a single fire, so each hover registration handles at
-            // most one drop.
+            // Subscribers and the target are cleared after a single fire, so each hover registration
+            // handles at most one drop and a filled cell is not kept as this cell's target.
             OnDropCallback = null;
+            ClearDropTarget();
         }
         #endregion
     }
