@@ -225,7 +225,7 @@ namespace Example
                 case "retry":
                     return "That button is not showing.";
                 default:
-                    return "Commands: drag SLOT COLUMN ROW (slot 1 to 3, column and row 0 to 8), surrender, retry, check, quit.";
+                    return $"Unknown command: {line.Trim()}. Commands: drag SLOT COLUMN ROW (slot 1 to 3, column and row 0 to 8), surrender, retry, check, quit.";
             }
             Engine.RunFrame();
             return Display();

@@ -57,9 +57,10 @@ namespace UnityEngine
         {
             var rects = Engine.Active<Collider2D>().Where(c => c.isTrigger).ToDictionary(c => c, c => c.Rect());
             var bodies = rects.Keys.Where(HasBody).ToList();
+            var others = rects.Keys.Except(bodies).ToList();
             var contacts = new HashSet<(Collider2D, Collider2D)>();
             foreach (var body in bodies)
-                foreach (var other in rects.Keys.Except(bodies))
+                foreach (var other in others)
                 {
                     var (a, b) = (rects[body], rects[other]);
                     if (a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y) contacts.Add((body, other));
