@@ -127,9 +127,9 @@ namespace Example
             foreach (var (x, y) in offsets)
             {
                 var cell = Child(shape, "Cell", x, y);
-                cell.AddComponent<DropTriggerObject>();
+                var trigger = cell.AddComponent<DropTriggerObject>();
                 Box(cell, 0.1f);
-                Set(cell.GetComponent<DropTriggerObject>(), "_visualTransform", Child(cell, "Visual").AddComponent<SpriteRenderer>().transform);
+                Set(trigger, "_visualTransform", Child(cell, "Visual").AddComponent<SpriteRenderer>().transform);
             }
             return draggable;
         }

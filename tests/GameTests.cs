@@ -21,10 +21,15 @@ public class GameTests
 
     private static Game Play(params (int, int)[] shape) => new(Enumerable.Repeat(shape, 4).ToArray());
 
-    private static void Place(Game game, int slot, int column, int row)
+    private static void Hold(Game game, int slot, int column, int row)
     {
         Assert.True(game.Press(slot));
         game.MoveTo(column, row);
+    }
+
+    private static void Place(Game game, int slot, int column, int row)
+    {
+        Hold(game, slot, column, row);
         game.Release();
     }
 
@@ -55,8 +60,7 @@ public class GameTests
     public void ADropThatFitsFillsItsCellsAndScoresOneACell()
     {
         var game = Play(Line);
-        game.Press(1);
-        game.MoveTo(0, 0);
+        Hold(game, 1, 0, 0);
         Assert.Equal("+++:::...", Row(game, 0));
 
         game.Release();
@@ -69,8 +73,7 @@ public class GameTests
     public void ADropOffTheBoardOrOverAFilledCellFillsNothing()
     {
         var game = Play(Line);
-        game.Press(1);
-        game.MoveTo(7, 0);
+        Hold(game, 1, 7, 0);
         Assert.Equal("...:::.xx", Row(game, 0));
         game.Release();
         Assert.Equal(0, Filled(game));
@@ -78,8 +81,7 @@ public class GameTests
         Assert.NotNull(game.Slot(1));
 
         Place(game, 2, 0, 0);
-        game.Press(3);
-        game.MoveTo(2, 0);
+        Hold(game, 3, 2, 0);
         Assert.Equal("###xx:...", Row(game, 0));
         game.Release();
         Assert.Equal(3, Filled(game));
@@ -97,8 +99,7 @@ public class GameTests
         Place(game, 1, 4, 0);
 
         // Slot 2 lies straight below column 4, so its cell meets no board cell before the filled one.
-        game.Press(2);
-        game.MoveTo(4, 0);
+        Hold(game, 2, 4, 0);
         game.Release();
         Assert.NotNull(game.Slot(2));
         Assert.Equal("Score: 19", game.ScreenText);
