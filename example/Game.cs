@@ -177,7 +177,7 @@ namespace Example
         /// Moves the pointer in steps until the held shape's first cell lies over the board's cell at
         /// column, row, and holds it there until the shape has settled.
         /// </summary>
-        public void MoveTo(int column, int row)
+        public void MoveTo(float column, float row)
         {
             var from = _camera.ScreenToWorldPoint(Input.mousePosition);
             var to = _map.transform.position + new Vector3(column, row, 0) * _map.transform.localScale.x;

@@ -60,7 +60,13 @@ public class GameTests
     public void ADropThatFitsFillsItsCellsAndScoresOneACell()
     {
         var game = Play(Line);
-        Hold(game, 1, 0, 0);
+        // Whole tiles, and half over the next row on the way, so each shape cell enters a board cell
+        // before it leaves the one before.
+        foreach (var box in GameManager.Instance.MapGenerator.gameObject.GetComponentsInChildren<UnityEngine.BoxCollider2D>())
+            box.size = new(1, 1);
+        Hold(game, 1, 0, 1);
+        game.MoveTo(0, 0.5f);
+        game.MoveTo(0, 0);
         Assert.Equal("+++:::...", Row(game, 0));
 
         game.Release();

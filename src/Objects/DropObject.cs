@@ -119,7 +119,7 @@ namespace Objects
             VisualNormal();
             var drop = other.GetComponent<DropTriggerObject>();
             drop.UnregisterOnDropCallback(OnDrop);
-            drop.ClearDropTarget();
+            drop.ClearDropTarget(this);
         }
 
         /// <summary>

@@ -63,9 +63,11 @@ namespace Objects
             _dropObject = target;
         }
 
-        public void ClearDropTarget()
+        public void ClearDropTarget(DropObject target)
         {
-            _dropObject = null;
+            // Clears only the given cell: a shape cell can enter the next board cell before it
+            // leaves the one before.
+            if (_dropObject == target) _dropObject = null;
         }
 
         private void OnDragStart()
@@ -90,7 +92,7 @@ namespace Objects
             // Subscribers and the target are cleared after a single fire, so each hover registration
             // handles at most one drop and a filled cell is not kept as this cell's target.
             OnDropCallback = null;
-            ClearDropTarget();
+            _dropObject = null;
         }
         #endregion
     }
