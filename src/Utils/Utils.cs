@@ -82,7 +82,10 @@ namespace Utils
                     if (events[i] != null &&
                         events[i].Target != null && !events[i].Target.Equals(null))
                     {
+                        var count = events.Count;
                         events[i]();
+                        // A callback registered meanwhile went to the front and moved this one up.
+                        i += events.Count - count;
                     }
                     else
                     {
@@ -172,7 +175,10 @@ namespace Utils
                     if (events[i] != null &&
                         events[i].Target != null && !events[i].Target.Equals(null))
                     {
+                        var count = events.Count;
                         events[i](agument);
+                        // A callback registered meanwhile went to the front and moved this one up.
+                        i += events.Count - count;
                     }
                     else
                         events.RemoveAt(i);
@@ -259,7 +265,10 @@ namespace Utils
                     if (events[i] != null &&
                         events[i].Target != null && !events[i].Target.Equals(null))
                     {
+                        var count = events.Count;
                         events[i](agument, agument2);
+                        // A callback registered meanwhile went to the front and moved this one up.
+                        i += events.Count - count;
                     }
                     else
                         events.RemoveAt(i);
