@@ -100,6 +100,7 @@ namespace Interactive
 
         private void OnMouseDrag()
         {
+            if (!_isDragging) return;
             var pos = _mainCamera.ScreenToWorldPoint(Input.mousePosition);
             pos.z = 0;
             MoveToPosition(pos);
