@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Base;
 using Config;
 using Manager;
 using Objects;
@@ -19,7 +18,7 @@ namespace Map
         private DropObject[,] _units = new DropObject[0,0];
         private Transform _transform;
 
-        private GameConfig GameConfig => Singleton<GameManager>.Instance.GameConfig;
+        private GameConfig GameConfig => GameManager.Instance.GameConfig;
 
         public Vector2Int Size => size;
 
@@ -27,13 +26,12 @@ namespace Map
 
         public void ResetMap()
         {
-            // Needs GenerateMap from Start first. The first index runs over size.x, matching the
-            // array's first dimension.
-            for (int y = 0; y < size.x; y++)
+            // Needs GenerateMap from Start first.
+            for (int x = 0; x < size.x; x++)
             {
-                for (int x = 0; x < size.y; x++)
+                for (int y = 0; y < size.y; y++)
                 {
-                    _units[y,x].ResetState(true);
+                    _units[x,y].ResetState(true);
                 }
             }
             CalculateAvailableSpots();
@@ -79,7 +77,7 @@ namespace Map
             CheckVerticalLine(x);
             CheckBlock(x,y);
             _bingoList.ForEach(item => item.Bingo());
-            Singleton<ScoreManager>.Instance.AddScore(_bingoList.Count);
+            ScoreManager.Instance.AddScore(_bingoList.Count);
             CalculateAvailableSpots();
             
         }
@@ -120,10 +118,10 @@ namespace Map
             // Snaps to the block corner: x=7, y=4 gives minX=6, minY=3, covering columns 6 to 8
             // and rows 3 to 5. Board dimensions must be multiples of size, or the last block
             // indexes past the array.
-            var centerX = x / size;
-            var centerY = y / size;
-            var minX = centerX * size;
-            var minY = centerY * size;
+            var blockX = x / size;
+            var blockY = y / size;
+            var minX = blockX * size;
+            var minY = blockY * size;
             var maxX = minX + size;
             var maxY = minY + size;
 
@@ -151,31 +149,28 @@ namespace Map
         private void CalculateAvailableSpots()
         {
             _availableIndexList.Clear();
+            for (int y = 0; y < size.y; y++)
             {
-                for (int y = 0; y < size.y; y++)
+                for (int x = 0; x < size.x; x++)
                 {
-                    for (int x = 0; x < size.x; x++)
-                    {
-                        var item = _units[x, y];
-                        if( item.IsFill) continue;
-                        
-                        // Row-major index, the same scheme as the object names: (2,1) on a 9-wide
-                        // board is 11.
-                        _availableIndexList.Add(x + y * size.x);
-                    }
+                    var item = _units[x, y];
+                    if( item.IsFill) continue;
+                    
+                    // Row-major index, the same scheme as the object names: (2,1) on a 9-wide
+                    // board is 11.
+                    _availableIndexList.Add(x + y * size.x);
                 }
             }
         }
 
         private Color ColorByPosition(int x, int y, int size = 3)
         {
-            // Colour is per block. With odd size, bx+by*size has the parity of bx+by, so
-            // neighbouring blocks alternate: cell (4,1) is block (1,0) and takes colour 1.
-            var centerX = x / size;
-            var centerY = y / size;
-            x = centerX;
-            y = centerY;
-            return (x + y * size) % 2 == 0 ? GameConfig.tiledColors[0] : GameConfig.tiledColors[1];
+            // Colour is per block. With odd size, blockX + blockY * size has the parity of
+            // blockX + blockY, so neighbouring blocks alternate: cell (4,1) is block (1,0) and
+            // takes colour 1.
+            var blockX = x / size;
+            var blockY = y / size;
+            return (blockX + blockY * size) % 2 == 0 ? GameConfig.tiledColors[0] : GameConfig.tiledColors[1];
         }
     }
 }
