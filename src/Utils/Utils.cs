@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Object = UnityEngine.Object;
 
 namespace Utils
 {
@@ -166,7 +165,7 @@ namespace Utils
             }
         }
 
-        public void Invoke(T agument)
+        public void Invoke(T argument)
         {
             if (events != null)
             {
@@ -176,7 +175,7 @@ namespace Utils
                         events[i].Target != null && !events[i].Target.Equals(null))
                     {
                         var count = events.Count;
-                        events[i](agument);
+                        events[i](argument);
                         // A callback registered meanwhile went to the front and moved this one up.
                         i += events.Count - count;
                     }
@@ -255,7 +254,7 @@ namespace Utils
             }
         }
 
-        public void Invoke(T agument, T2 agument2)
+        public void Invoke(T argument, T2 argument2)
         {
             if (events != null)
             {
@@ -266,7 +265,7 @@ namespace Utils
                         events[i].Target != null && !events[i].Target.Equals(null))
                     {
                         var count = events.Count;
-                        events[i](agument, agument2);
+                        events[i](argument, argument2);
                         // A callback registered meanwhile went to the front and moved this one up.
                         i += events.Count - count;
                     }
