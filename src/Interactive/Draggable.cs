@@ -109,7 +109,7 @@ namespace Interactive
         private void MoveToPosition(Vector3 pos)
         {
             // DOMove tweens toward the target over the configured delay instead of snapping.
-            _transform.DOMove(pos, GameManager.Instance.GameConfig.dragMoveDelay);
+            _transform.DOMove(pos, GameConfig.dragMoveDelay);
         }
 
         public bool IsDroppable()

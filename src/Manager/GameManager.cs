@@ -1,5 +1,4 @@
 using Base;
-using Manager;
 using UnityEngine;
 using Map;
 

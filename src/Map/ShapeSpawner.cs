@@ -1,8 +1,6 @@
-using Base;
 using Config;
 using Interactive;
 using Manager;
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -70,8 +68,7 @@ namespace Map
                 }
 
                 draggable.gameObject.SetActive(true);
-                var transform = draggable.transform;
-                transform.localScale = Vector3.one * GameConfig.idleScale;
+                draggable.transform.localScale = Vector3.one * GameConfig.idleScale;
                 // The pivot is indexed by the current count, so the three shapes fill pivots 0, 1
                 // and 2 in order.
                 draggable.SetLocalPosition(pivots[_actives.Count].transform.localPosition);
