@@ -20,7 +20,7 @@ namespace Animation
         public void ResetState()
         {
             // Fully transparent, so an empty cell is invisible.
-            _spriteRenderer.color = new Color(0, 0, 0, 0);
+            _spriteRenderer.color = Color.clear;
             _transform.localRotation = Quaternion.identity;
         }
 

@@ -35,6 +35,7 @@ namespace UnityEngine
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public static Color clear => new(0, 0, 0, 0);
     }
 
     public struct Quaternion
