@@ -153,7 +153,7 @@ namespace Interactive
                 var isMatch = calcIndexList.TrueForAll(input => availableIndexList.Contains(input));
                 if (isMatch)
                 {
-                    Debug.Log(string.Join(",", calcIndexList.ConvertAll(input=>input.ToString()).ToArray()));
+                    Debug.Log(string.Join(",", calcIndexList));
                     return true;
                 }
             }
